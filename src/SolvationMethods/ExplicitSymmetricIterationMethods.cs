@@ -21,6 +21,17 @@ namespace NumericalData.SolvationMethods
     public class SimpleExplicitSolvationMethod : TraceableIterationMethod, IAsyncSolvable<DiagnosticsAnswer>
     {
         /// <summary>
+        /// Iterates with t = 1/FrobeniusRate(A), the step the adaptive method starts from.
+        /// </summary>
+        public override Answer Solve(SLAE system, double accuracy, bool startIsZero, int maxIterations)
+        {
+            var A = system.InitialMatrix;
+            var t = 1 / Rates.FrobeniusRate(A);
+            var E = MatrixGenerators<SquareMatrix>.IdentityMatrix(A.ColumnsNumber);
+            return CreateAnswer(system, Iterate(accuracy, startIsZero, maxIterations, E - t * A, t * system.InitialVector), accuracy);
+        }
+
+        /// <summary>
         /// Curried form of the asynchronous solve for F# callers. Supplying the system, accuracy,
         /// start flag, iteration limit and success callback returns a function that still waits for
         /// the failure and cancellation callbacks.
@@ -59,6 +70,11 @@ namespace NumericalData.SolvationMethods
     [SolvationMethodAnalysisWorkName("Adaptive Simple Explicit Method")]
     public class AdaptiveExplicitSolvationMethod : TraceableIterationMethod, IAsyncSolvable<DiagnosticsAnswer>
     {
+        public override Answer Solve(SLAE system, double accuracy, bool startIsZero, int maxIterations)
+        {
+            return CreateAnswer(system, Iterate(accuracy, startIsZero, maxIterations, system.InitialMatrix, system.InitialVector), accuracy);
+        }
+
         /// <summary>
         /// The first step size is one over the Frobenius norm of the matrix, and the first step
         /// change equals it. A zero norm makes this step infinite.

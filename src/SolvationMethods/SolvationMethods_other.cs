@@ -47,6 +47,15 @@ namespace NumericalData.SolvationMethods
             if (startVectorIsZero) return FSharpFunc<Vector, int>.InvokeFast(loopFunction, new Vector(SeqModule.ToArray<double>(new IterationHelpers.RangeSequence(bVec, 0, null, 0, 0d))), 0);
             else return FSharpFunc<Vector, int>.InvokeFast(loopFunction, bVec, 0);
         }
+
+        /// <summary>
+        /// Answer for an iterated vector: the mistake is the Frobenius rate of A*x-b of the system.
+        /// </summary>
+        protected static Answer CreateAnswer(SLAE system, Tuple<Vector, int> result, double accuracy)
+        {
+            var mistake = Rates.FrobeniusRate((system.InitialMatrix * result.Item1.ToMatrix()).ToVector() - system.InitialVector);
+            return new Answer(result.Item1, result.Item2, mistake, accuracy);
+        }
     }
 
     /// <summary>
@@ -57,6 +66,18 @@ namespace NumericalData.SolvationMethods
     public abstract class TraceableIterationMethod : IterationMethod
     {
         protected TraceableIterationMethod() : base() { }
+
+        /// <summary>
+        /// Solves the system and returns the answer with the elapsed time and the bytes allocated.
+        /// </summary>
+        public DiagnosticsAnswer TraceSolve(SLAE system, double accuracy, bool startIsZero, int maxIterations)
+        {
+            long memoryBefore = GC.GetAllocatedBytesForCurrentThread();
+            var stopwatch = System.Diagnostics.Stopwatch.StartNew();
+            var answer = Solve(system, accuracy, startIsZero, maxIterations);
+            stopwatch.Stop();
+            return new DiagnosticsAnswer(answer, stopwatch.Elapsed, GC.GetAllocatedBytesForCurrentThread() - memoryBefore);
+        }
     }
 }
 

@@ -22,6 +22,12 @@ namespace NumericalData.SolvationMethods
     {
         public YakobiImplicitMethod() : base() { }
 
+        public override Answer Solve(SLAE system, double accuracy, bool startIsZero, int maxIterations)
+        {
+            var tuple = CalculateBMatrixAndBVectorWithYakobiMethod(system);
+            return CreateAnswer(system, Iterate(accuracy, startIsZero, maxIterations, tuple.Item1, tuple.Item2), accuracy);
+        }
+
         /// <summary>
         /// Receives system of linear algebraic equations, returns matrix, required for yakobi method and vector.
         /// </summary>
@@ -118,9 +124,9 @@ namespace NumericalData.SolvationMethods
                 {
                     b.ReplaceElements(Two, One);
                     matrix.ReplaceRows(Two, One);
-                    // After the swap, the entry that pointed at row One is redirected to row Two,
-                    // where its contents now sit.
-                    int pos = sortedDL.FindIndex((item) => item.Item2 == One);
+                    // After the swap, the entry of the row that was at position One (its Item1) is
+                    // redirected to row Two, where its contents now sit.
+                    int pos = sortedDL.FindIndex((item) => item.Item1 == One);
                     sortedDL[pos] = new Tuple<int, int>(Two, sortedDL[pos].Item2);
                 }
                 sortedDL.RemoveAt(0);

@@ -13,6 +13,10 @@ namespace NumericalData.Systems
         internal Vector VectorValue;
         public Vector m_vec { get { return this.VectorValue; } }
         /// <summary>
+        /// Answer vector.
+        /// </summary>
+        public Vector AnswerVector { get { return this.VectorValue; } }
+        /// <summary>
         /// The vector is stored by reference; the answer keeps whatever instance the caller passes.
         /// </summary>
         protected BaseAnswer(Vector vec) { VectorValue = vec; }

@@ -8,11 +8,19 @@ namespace NumericalData.Systems
     public class SLAE
     {
         /// <summary>
-        /// Both fields stay unset here; every getter below returns them as they are, so they may be
-        /// null.
+        /// Both fields are set by the constructor; every getter below returns them as they are.
         /// </summary>
         internal SquareMatrix MatrixValue;
         internal Vector VectorValue;
+        /// <summary>
+        /// A vector whose length is not the matrix's size throws SLAESystemVectorDimentionException.
+        /// </summary>
+        public SLAE(SquareMatrix matrix, Vector vector)
+        {
+            if (vector.Length != matrix.RowsNumber) throw new Exceptions.SLAESystemVectorDimentionException(vector.Length);
+            MatrixValue = matrix;
+            VectorValue = vector;
+        }
         /// <summary>
         /// Same values as InitialMatrix and InitialVector, exposed under second names.
         /// </summary>
