@@ -48,49 +48,73 @@ namespace NumericalData.SolverClosures
         /// Sequence of zeros, one for each component of the vector.
         /// </summary>
         [Serializable]
-        internal class RangeSequence : GeneratedSequenceBase<double>
+        internal class RangeSequence : ForEachSequence<int, double>
         {
             public Vector BVector;
             public int Index;
-            public IEnumerator<int> Enumerator;
-            public int Pc;
-            public double Current;
 
-            internal RangeSequence(Vector bVector, int index, IEnumerator<int> enumerator, int pc, double current)
+            internal RangeSequence(Vector bVector, int index, IEnumerator<int> enumerator, int pc, double current) : base(enumerator, pc, current)
             {
                 BVector = bVector;
                 Index = index;
-                Enumerator = enumerator;
-                Pc = pc;
-                Current = current;
             }
 
-            public override int GenerateNext(ref IEnumerable<double> next)
+            protected override IEnumerable<int> Source() { return Enumerable.Range(0, BVector.Length); }
+
+            protected override double Generate(int index)
             {
-                if (Pc == 0)
-                {
-                    Enumerator = Enumerable.Range(0, BVector.Length).GetEnumerator();
-                    Pc = 1;
-                }
-                if (Pc == 1 && Enumerator.MoveNext())
-                {
-                    Index = Enumerator.Current;
-                    Current = 0d;
-                    return 1;
-                }
-                Close();
-                return 0;
+                Index = index;
+                return 0d;
             }
 
-            public override void Close()
-            {
-                if (Enumerator != null) Enumerator.Dispose();
-                Pc = 2;
-            }
-
-            public override bool CheckClose { get { return Pc == 1; } }
-            public override double LastGenerated { get { return Current; } }
             public override IEnumerator<double> GetFreshEnumerator() { return new RangeSequence(BVector, 0, null, 0, 0d); }
         }
+    }
+
+    /// <summary>
+    /// Sequence that yields one generated value for each item of a source, in the form of an F#
+    /// sequence expression: Pc is 0 before the start, 1 while enumerating and 2 once closed.
+    /// </summary>
+    [Serializable]
+    internal abstract class ForEachSequence<TSource, T> : GeneratedSequenceBase<T>
+    {
+        public IEnumerator<TSource> Enumerator;
+        public int Pc;
+        public T Current;
+
+        protected ForEachSequence(IEnumerator<TSource> enumerator, int pc, T current)
+        {
+            Enumerator = enumerator;
+            Pc = pc;
+            Current = current;
+        }
+
+        protected abstract IEnumerable<TSource> Source();
+        protected abstract T Generate(TSource item);
+
+        public override int GenerateNext(ref IEnumerable<T> next)
+        {
+            if (Pc == 0)
+            {
+                Enumerator = Source().GetEnumerator();
+                Pc = 1;
+            }
+            if (Pc == 1 && Enumerator.MoveNext())
+            {
+                Current = Generate(Enumerator.Current);
+                return 1;
+            }
+            Close();
+            return 0;
+        }
+
+        public override void Close()
+        {
+            if (Enumerator != null) Enumerator.Dispose();
+            Pc = 2;
+        }
+
+        public override bool CheckClose { get { return Pc == 1; } }
+        public override T LastGenerated { get { return Current; } }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.FSharp.Core;
-using Microsoft.FSharp.Core.CompilerServices;
 using NumericalData.SolvationMethods;
 using NumericalData.SolvationMethods.Async;
 using NumericalData.Systems;
@@ -34,64 +33,42 @@ namespace NumericalData.SolverClosures
         /// pivot.
         /// </summary>
         [Serializable]
-        internal class PivotRowSequence : GeneratedSequenceBase<double[]>
+        internal class PivotRowSequence : ForEachSequence<Tuple<int, int>, double[]>
         {
             public SquareMatrix Matrix;
             public List<Tuple<int, int>> DistributionList;
             public Vector BVector;
             public int Row;
             public int Column;
-            public IEnumerator<Tuple<int, int>> Enumerator;
             public Tuple<int, int> Pair;
             public double[] PivotRow;
-            public int Pc;
-            public double[] Current;
 
-            internal PivotRowSequence(SquareMatrix matrix, List<Tuple<int, int>> distributionList, Vector bVector, int row, int column, IEnumerator<Tuple<int, int>> enumerator, Tuple<int, int> pair, double[] pivotRow, int pc, double[] current)
+            internal PivotRowSequence(SquareMatrix matrix, List<Tuple<int, int>> distributionList, Vector bVector, int row, int column, IEnumerator<Tuple<int, int>> enumerator, Tuple<int, int> pair, double[] pivotRow, int pc, double[] current) : base(enumerator, pc, current)
             {
                 Matrix = matrix;
                 DistributionList = distributionList;
                 BVector = bVector;
                 Row = row;
                 Column = column;
-                Enumerator = enumerator;
                 Pair = pair;
                 PivotRow = pivotRow;
-                Pc = pc;
-                Current = current;
             }
 
-            public override int GenerateNext(ref IEnumerable<double[]> next)
+            protected override IEnumerable<Tuple<int, int>> Source() { return DistributionList; }
+
+            protected override double[] Generate(Tuple<int, int> pair)
             {
-                if (Pc == 0)
-                {
-                    Enumerator = DistributionList.GetEnumerator();
-                    Pc = 1;
-                }
-                if (Pc == 1 && Enumerator.MoveNext())
-                {
-                    Pair = Enumerator.Current;
-                    Row = Pair.Item1;
-                    Column = Pair.Item2;
-                    PivotRow = Matrix.Rows[Row];
-                    double pivot = PivotRow[Column];
-                    Current = Array.ConvertAll(PivotRow, value => value / pivot);
-                    Current[Column] = 0d;
-                    BVector[Row] /= pivot;
-                    return 1;
-                }
-                Close();
-                return 0;
+                Pair = pair;
+                Row = pair.Item1;
+                Column = pair.Item2;
+                PivotRow = Matrix.Rows[Row];
+                double pivot = PivotRow[Column];
+                var result = Array.ConvertAll(PivotRow, value => value / pivot);
+                result[Column] = 0d;
+                BVector[Row] /= pivot;
+                return result;
             }
 
-            public override void Close()
-            {
-                if (Enumerator != null) Enumerator.Dispose();
-                Pc = 2;
-            }
-
-            public override bool CheckClose { get { return Pc == 1; } }
-            public override double[] LastGenerated { get { return Current; } }
             public override IEnumerator<double[]> GetFreshEnumerator() { return new PivotRowSequence(Matrix, DistributionList, BVector, 0, 0, null, null, null, 0, null); }
         }
 
