@@ -70,7 +70,30 @@ public class SolverTests
     public async Task AsyncSolve_ThroughInterface_ReachesSuccess(TraceableIterationMethod method)
     {
         var solvable = (IAsyncSolvable<DiagnosticsAnswer>)method;
-        AssertOneTwoThree(await RunAsync((success, fail, cancel) => solvable.AsyncSolve(Sample(), 1e-9, false, 10000, success, fail, cancel)));
+        using var returned = new ManualResetEventSlim();
+        bool returnedBeforeTheAnswer = false;
+        AssertOneTwoThree(await RunAsync((success, fail, cancel) =>
+        {
+            var source = solvable.AsyncSolve(Sample(), 1e-9, false, 10000, answer => { returnedBeforeTheAnswer = returned.Wait(TimeSpan.FromSeconds(5)); success(answer); }, fail, cancel);
+            returned.Set();
+            return source;
+        }));
+        Assert.True(returnedBeforeTheAnswer);
+    }
+
+    [Fact]
+    public async Task AsyncSolve_CancelledAtOnce_ReachesCancelCallbackOnce()
+    {
+        // RunAsync's cancel callback throws if it is called a second time. The solve may begin before the cancel, so an answer is also accepted.
+        IAsyncSolvable<DiagnosticsAnswer> method = new YakobiImplicitMethod();
+        var outcome = RunAsync((success, fail, cancel) =>
+        {
+            var source = method.AsyncSolve(Sample(), 1e-9, true, 10000, success, fail, cancel);
+            source.Cancel();
+            return source;
+        });
+        try { AssertOneTwoThree(await outcome); }
+        catch (TaskCanceledException) { }
     }
 
     public static IEnumerable<object[]> CurriedAsyncSolves() => new[]

@@ -106,23 +106,24 @@ namespace NumericalData.SolvationMethods.Async
 
             FSharpAsyncBuilder delayed = ExtraTopLevelOperators.DefaultAsyncBuilder;
 
-            // The solver runs inside the delayed body, so it executes when the async starts and
-            // not when Generate builds it.
+            // The solver runs inside the delayed body after a switch to the thread pool, so it
+            // executes in the background when the async starts and not when Generate builds it.
             Func<input, FSharpAsync<output>> asyncfunc = s =>
             {
                 output ansSLAE = solvMethod.Invoke(s);
                 return delayed.Return(ansSLAE);
             };
 
-            // TryCancelled runs asyncCancel_ if the token is cancelled.
-            FSharpAsync<output> computation = FSharpAsync.TryCancelled(delayed.Delay(FSharpFunc<Unit, FSharpAsync<output>>.FromConverter(_arg7 => asyncfunc(inputData))), asyncCancel_);
+            // TryCancelled runs asyncCancel_ if the token is cancelled, so the cancel continuation
+            // given to StartWithContinuations below does nothing and the callback runs once.
+            FSharpAsync<output> computation = FSharpAsync.TryCancelled(delayed.Delay(FSharpFunc<Unit, FSharpAsync<output>>.FromConverter(_arg7 => delayed.Bind(FSharpAsync.SwitchToThreadPool(), FSharpFunc<Unit, FSharpAsync<output>>.FromConverter(_ => asyncfunc(inputData))))), asyncCancel_);
 
             CancellationTokenSource tokenSource;
             tokenSource = new CancellationTokenSource();
 
             // The token belongs to the returned source; if a caller disposes the source before the
             // run finishes, cancellation can no longer be requested.
-            FSharpAsync.StartWithContinuations(computation, asyncSuccess_, asyncFail_, asyncCancel_, FSharpOption<CancellationToken>.Some(tokenSource.Token));
+            FSharpAsync.StartWithContinuations(computation, asyncSuccess_, asyncFail_, FSharpFunc<OperationCanceledException, Unit>.FromConverter(cancel => null), FSharpOption<CancellationToken>.Some(tokenSource.Token));
 
             return tokenSource;
         }
