@@ -35,12 +35,11 @@ namespace NumericalData.Exceptions
 
         public bool Equals(object obj, System.Collections.IEqualityComparer comp)
         {
-            if (obj is Exception)
+            if (obj is Exception casted)
             {
-                var casted = (Exception)obj;
                 // Equality is by type and Data0 only; message, stack trace and inner exception are
                 // not compared.
-                return (((casted is SLAESystemVectorDimentionException) ? true : false) && (Data0 == ((SLAESystemVectorDimentionException)casted).Data0));
+                return (casted is SLAESystemVectorDimentionException other) && (Data0 == other.Data0);
             }
             else
                 return false;
@@ -52,9 +51,8 @@ namespace NumericalData.Exceptions
         /// </summary>
         public bool Equals(System.Exception obj)
         {
-            if ((object)obj == null) return false;
-            if ((obj is SLAESystemVectorDimentionException) == false) return false;
-            var casted = (SLAESystemVectorDimentionException)obj;
+            if (obj == null) return false;
+            if (!(obj is SLAESystemVectorDimentionException casted)) return false;
             return ((this.Data0 == casted.Data0));
         }
 
@@ -102,11 +100,10 @@ namespace NumericalData.Exceptions
 
         public bool Equals(object obj, System.Collections.IEqualityComparer comp)
         {
-            if (obj is Exception)
+            if (obj is Exception casted)
             {
-                var casted = (Exception)obj;
                 // Both row and column must match; the comparer argument is not used.
-                return (((casted is SLAEInitialMatrixHasZeroAsMaxAbsoluteElementException) ? true : false) && ((Data0 == ((SLAEInitialMatrixHasZeroAsMaxAbsoluteElementException)casted).Data0) && (Data1 == ((SLAEInitialMatrixHasZeroAsMaxAbsoluteElementException)casted).Data1)));
+                return (casted is SLAEInitialMatrixHasZeroAsMaxAbsoluteElementException other) && (Data0 == other.Data0) && (Data1 == other.Data1);
             }
             else
                 return false;
@@ -114,9 +111,8 @@ namespace NumericalData.Exceptions
 
         public bool Equals(System.Exception obj)
         {
-            if ((object)obj == null) return false;
-            if ((obj is SLAEInitialMatrixHasZeroAsMaxAbsoluteElementException) == false) return false;
-            var casted = (SLAEInitialMatrixHasZeroAsMaxAbsoluteElementException)obj;
+            if (obj == null) return false;
+            if (!(obj is SLAEInitialMatrixHasZeroAsMaxAbsoluteElementException casted)) return false;
             // Equal only when both the row and the column indices agree.
             return ((this.Data0 == casted.Data0) && (this.Data1 == casted.Data1));
         }
@@ -153,11 +149,10 @@ namespace NumericalData.Exceptions
 
         public bool Equals(object obj, System.Collections.IEqualityComparer comp)
         {
-            if (obj is Exception)
+            if (obj is Exception casted)
             {
-                var casted = (Exception)obj;
                 // Any instance of this exact type or a subtype is equal, whatever its message.
-                return (((casted is SLAEInitialMatrixCantBeSolvedException) ? true : false) && (true));
+                return casted is SLAEInitialMatrixCantBeSolvedException;
             }
             else
                 return false;
@@ -165,8 +160,8 @@ namespace NumericalData.Exceptions
 
         public bool Equals(System.Exception obj)
         {
-            if ((object)obj == null) return false;
-            if ((obj is SLAEInitialMatrixCantBeSolvedException) == false) return false;
+            if (obj == null) return false;
+            if (!(obj is SLAEInitialMatrixCantBeSolvedException)) return false;
             // Instances carry no data, so any two of this type are equal.
             return true;
         }
@@ -202,10 +197,9 @@ namespace NumericalData.Exceptions
 
         public bool Equals(object obj, System.Collections.IEqualityComparer comp)
         {
-            if (obj is Exception)
+            if (obj is Exception casted)
             {
-                var casted = (Exception)obj;
-                return (((casted is StatisticsAnswerHasInconvertibleProperties) ? true : false) && (true));
+                return casted is StatisticsAnswerHasInconvertibleProperties;
             }
             else
                 return false;
@@ -213,8 +207,8 @@ namespace NumericalData.Exceptions
 
         public bool Equals(System.Exception obj)
         {
-            if ((object)obj == null) return false;
-            if ((obj is StatisticsAnswerHasInconvertibleProperties) == false) return false;
+            if (obj == null) return false;
+            if (!(obj is StatisticsAnswerHasInconvertibleProperties)) return false;
             // Equality holds for any instance of this type, since it stores no fields.
             return true;
         }

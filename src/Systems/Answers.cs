@@ -40,11 +40,9 @@ namespace NumericalData.Systems
         /// </summary>
         public Answer(Vector vec, int iters, double mistake, double accur) : base(vec)
         {
-            double slAEaccuracy = accur;
-            double slAEmistake = mistake;
             IterationCount = iters;
-            AccuracyValue = slAEaccuracy;
-            MistakeValue = slAEmistake;
+            AccuracyValue = accur;
+            MistakeValue = mistake;
         }
         /// <summary>
         /// Copy constructor for subclasses; it copies the vector reference and the three scalar
@@ -52,12 +50,9 @@ namespace NumericalData.Systems
         /// </summary>
         internal Answer(Answer ans) : base(ans.AnswerVector)
         {
-            double slAEaccuracy = ans.Accuracy;
-            double slAEmistake = ans.Mistake;
-            var iterationsNumber = ans.IterationsNumber;
-            IterationCount = iterationsNumber;
-            AccuracyValue = slAEaccuracy;
-            MistakeValue = slAEmistake;
+            IterationCount = ans.IterationsNumber;
+            AccuracyValue = ans.Accuracy;
+            MistakeValue = ans.Mistake;
         }
 
         /// <summary>
@@ -86,8 +81,7 @@ namespace NumericalData.Systems
         public DiagnosticsAnswer(Answer ans, TimeSpan elapsed, long memUsage) : base(ans)
         {
             // Only milliseconds are kept, so an elapsed time of 1.5 s is stored as 1500.0.
-            double totalMilliseconds = elapsed.TotalMilliseconds;
-            ElapsedMilliseconds = totalMilliseconds;
+            ElapsedMilliseconds = elapsed.TotalMilliseconds;
             MemoryValue = memUsage;
         }
         [Attributes.PropertyAnalysisWorkName("Memory Usage")]
