@@ -76,7 +76,7 @@ namespace NumericalData.SolvationMethods
                 distributionList.Add(new Tuple<int, int>(i, maxIndex));
                 // The removal result is ignored; the selector is expected to return an index still
                 // in the list.
-                bool flag = list.Remove(maxIndex);
+                list.Remove(maxIndex);
             }
             return distributionList;
         }
@@ -108,26 +108,25 @@ namespace NumericalData.SolvationMethods
         {
             // Orders the entries by chosen column, so row i should end up holding the row whose
             // pivot sits in column i.
-            Func<List<Tuple<int, int>>, List<Tuple<int, int>>> sortMethod = List => List.OrderBy(item => item.Item2).ToList();
-            List<Tuple<int, int>> sortedDL = sortMethod(distributionList);
+            List<Tuple<int, int>> sortedDL = distributionList.OrderBy(item => item.Item2).ToList();
             int count = sortedDL.Count;
             for (int i = 0; i < count; i++)
             {
                 // The head is always taken and then removed, so each pass sees the next entry in
                 // column order.
                 Tuple<int, int> tempTuple = sortedDL[0];
-                int One = tempTuple.Item2;
-                int Two = tempTuple.Item1;
+                int column = tempTuple.Item2;
+                int row = tempTuple.Item1;
                 // A swap is made only when the row is not already in place and lies below position
                 // i.
-                if (Two != One && Two > i)
+                if (row != column && row > i)
                 {
-                    b.ReplaceElements(Two, One);
-                    matrix.ReplaceRows(Two, One);
-                    // After the swap, the entry of the row that was at position One (its Item1) is
-                    // redirected to row Two, where its contents now sit.
-                    int pos = sortedDL.FindIndex((item) => item.Item1 == One);
-                    sortedDL[pos] = new Tuple<int, int>(Two, sortedDL[pos].Item2);
+                    b.ReplaceElements(row, column);
+                    matrix.ReplaceRows(row, column);
+                    // After the swap, the entry of the row that was at position column (its Item1)
+                    // is redirected to position row, where its contents now sit.
+                    int pos = sortedDL.FindIndex((item) => item.Item1 == column);
+                    sortedDL[pos] = new Tuple<int, int>(row, sortedDL[pos].Item2);
                 }
                 sortedDL.RemoveAt(0);
             }
@@ -138,15 +137,15 @@ namespace NumericalData.SolvationMethods
         public FSharpFunc<SLAE, FSharpFunc<double, FSharpFunc<bool, FSharpFunc<int, FSharpFunc<Action<DiagnosticsAnswer>, FSharpFunc<Action<Exception>, FSharpFunc<Action<OperationCanceledException>, CancellationTokenSource>>>>>>> AsyncSolve
         {
             // Curried form of the explicit interface method, for F#-style partial application.
-            get { return new SolverFunctions.AsyncSolveFactory2((IAsyncSolvable<DiagnosticsAnswer>)this); }
+            get { return new SolverFunctions.YakobiAsyncSolveCurried(this); }
         }
 
         CancellationTokenSource IAsyncSolvable<DiagnosticsAnswer>.AsyncSolve(SLAE system, double accur, bool startIsZero, int maxIterations, Action<DiagnosticsAnswer> asyncSuccess, Action<Exception> asyncFail, Action<OperationCanceledException> asyncCancel)
         {
             // The closure captures all arguments except the iteration limit, which is passed as
             // the async input.
-            FSharpFunc<int, DiagnosticsAnswer> yakobi_group_ImplicitYakobiMethod0 = new SolverFunctions.TraceSolveClosure(system, accur, startIsZero, this);
-            return AsyncSolveFactory.Generate(yakobi_group_ImplicitYakobiMethod0, maxIterations, asyncSuccess, asyncFail, asyncCancel);
+            FSharpFunc<int, DiagnosticsAnswer> traceSolve = new SolverFunctions.TraceSolveClosure(system, accur, startIsZero, this);
+            return AsyncSolveFactory.Generate(traceSolve, maxIterations, asyncSuccess, asyncFail, asyncCancel);
         }
     }
 }

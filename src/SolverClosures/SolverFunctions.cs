@@ -77,9 +77,9 @@ namespace NumericalData.SolverClosures
         /// any IAsyncSolvable.
         /// </summary>
         [Serializable]
-        internal class AsyncSolveFactory2 : AdaptiveExplicitClosures.AdaptiveAsyncSolveCurried
+        internal class YakobiAsyncSolveCurried : AdaptiveExplicitClosures.AdaptiveAsyncSolveCurried
         {
-            internal AsyncSolveFactory2(IAsyncSolvable<DiagnosticsAnswer> solvable) : base(solvable) { }
+            internal YakobiAsyncSolveCurried(IAsyncSolvable<DiagnosticsAnswer> solvable) : base(solvable) { }
         }
 
         /// <summary>
