@@ -96,30 +96,29 @@ namespace NumericalData.SolvationMethods.Async
         /// Starts the computation at once in the background and returns the source that cancels it;
         /// each outcome is delivered through exactly one of the three callbacks.
         /// </summary>
-        internal static CancellationTokenSource Generate<input, output>(FSharpFunc<input, output> solvMethod, input inputData, Action<output> asyncSuccess, Action<Exception> asyncFail, Action<OperationCanceledException> asyncCancel) where output : Answer
+        internal static CancellationTokenSource Generate<TInput, TOutput>(FSharpFunc<TInput, TOutput> solvMethod, TInput inputData, Action<TOutput> asyncSuccess, Action<Exception> asyncFail, Action<OperationCanceledException> asyncCancel) where TOutput : Answer
         {
             // The Action callbacks are wrapped as F# functions returning unit, which the F#
             // continuation API requires.
-            FSharpFunc<output, Unit> asyncSuccess_ = FSharpFunc<output, Unit>.FromConverter(result => { asyncSuccess(result); return null; });
+            FSharpFunc<TOutput, Unit> asyncSuccess_ = FSharpFunc<TOutput, Unit>.FromConverter(result => { asyncSuccess(result); return null; });
             FSharpFunc<Exception, Unit> asyncFail_ = FSharpFunc<Exception, Unit>.FromConverter(error => { asyncFail(error); return null; });
             FSharpFunc<OperationCanceledException, Unit> asyncCancel_ = FSharpFunc<OperationCanceledException, Unit>.FromConverter(cancel => { asyncCancel(cancel); return null; });
 
-            FSharpAsyncBuilder delayed = ExtraTopLevelOperators.DefaultAsyncBuilder;
+            FSharpAsyncBuilder asyncBuilder = ExtraTopLevelOperators.DefaultAsyncBuilder;
 
             // The solver runs inside the delayed body after a switch to the thread pool, so it
             // executes in the background when the async starts and not when Generate builds it.
-            Func<input, FSharpAsync<output>> asyncfunc = s =>
+            Func<TInput, FSharpAsync<TOutput>> asyncfunc = s =>
             {
-                output ansSLAE = solvMethod.Invoke(s);
-                return delayed.Return(ansSLAE);
+                TOutput answer = solvMethod.Invoke(s);
+                return asyncBuilder.Return(answer);
             };
 
             // TryCancelled runs asyncCancel_ if the token is cancelled, so the cancel continuation
             // given to StartWithContinuations below does nothing and the callback runs once.
-            FSharpAsync<output> computation = FSharpAsync.TryCancelled(delayed.Delay(FSharpFunc<Unit, FSharpAsync<output>>.FromConverter(_arg7 => delayed.Bind(FSharpAsync.SwitchToThreadPool(), FSharpFunc<Unit, FSharpAsync<output>>.FromConverter(_ => asyncfunc(inputData))))), asyncCancel_);
+            FSharpAsync<TOutput> computation = FSharpAsync.TryCancelled(asyncBuilder.Delay(FSharpFunc<Unit, FSharpAsync<TOutput>>.FromConverter(unit => asyncBuilder.Bind(FSharpAsync.SwitchToThreadPool(), FSharpFunc<Unit, FSharpAsync<TOutput>>.FromConverter(_ => asyncfunc(inputData))))), asyncCancel_);
 
-            CancellationTokenSource tokenSource;
-            tokenSource = new CancellationTokenSource();
+            CancellationTokenSource tokenSource = new CancellationTokenSource();
 
             // The token belongs to the returned source; if a caller disposes the source before the
             // run finishes, cancellation can no longer be requested.
