@@ -86,7 +86,7 @@ namespace NumericalData.SolvationMethods
 
             // Carries the previous approximation, the previous residual, the previous step size,
             // the last step change and the iteration count, all updated in place each pass.
-            Func<Vector, double, double, double, int, Tuple<Vector, int>> functions = (prev, prevMistake, prevTau, tauDelta, iteration) =>
+            Func<Vector, double, double, double, int, Tuple<Vector, int>> loopFunction = (prev, prevMistake, prevTau, tauDelta, iteration) =>
             {
                 while (true)
                 {
@@ -128,9 +128,9 @@ namespace NumericalData.SolvationMethods
             // A zero start uses a vector of zeros with the same length as the right-hand side.
             // Otherwise the right-hand side itself is the first approximation.
             if (startIsZero)
-                return functions(new Vector(new double[startVec.Length]), 0, maxT, maxT, 0);
+                return loopFunction(new Vector(new double[startVec.Length]), 0, maxT, maxT, 0);
 
-            return functions(startVec, 0, maxT, maxT, 0);
+            return loopFunction(startVec, 0, maxT, maxT, 0);
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace NumericalData.SolvationMethods
 
             // With startVectorIsZero the start is a vector of bVec's length filled with zeros;
             // otherwise iteration starts from bVec itself.
-            if (startVectorIsZero) return FSharpFunc<Vector, int>.InvokeFast(loopFunction, new Vector(SeqModule.ToArray<double>(new IterationHelpers.RangeSequence(bVec, 0, null, 0, 0d))), 0);
+            if (startVectorIsZero) return FSharpFunc<Vector, int>.InvokeFast(loopFunction, new Vector(SeqModule.ToArray<double>(new IterationHelpers.ZeroSequence(bVec, 0, null, 0, 0d))), 0);
             else return FSharpFunc<Vector, int>.InvokeFast(loopFunction, bVec, 0);
         }
 

@@ -48,12 +48,12 @@ namespace NumericalData.SolverClosures
         /// Sequence of zeros, one for each component of the vector.
         /// </summary>
         [Serializable]
-        internal class RangeSequence : ForEachSequence<int, double>
+        internal class ZeroSequence : ForEachSequence<int, double>
         {
             public Vector BVector;
             public int Index;
 
-            internal RangeSequence(Vector bVector, int index, IEnumerator<int> enumerator, int pc, double current) : base(enumerator, pc, current)
+            internal ZeroSequence(Vector bVector, int index, IEnumerator<int> enumerator, int pc, double current) : base(enumerator, pc, current)
             {
                 BVector = bVector;
                 Index = index;
@@ -67,7 +67,7 @@ namespace NumericalData.SolverClosures
                 return 0d;
             }
 
-            public override IEnumerator<double> GetFreshEnumerator() { return new RangeSequence(BVector, 0, null, 0, 0d); }
+            public override IEnumerator<double> GetFreshEnumerator() { return new ZeroSequence(BVector, 0, null, 0, 0d); }
         }
     }
 
